@@ -691,10 +691,9 @@ namespace DorteTia.AppConfiguration.DataRepository
         {
             try
             {
-                // The int result is widened to long on return, so stored sizes above the Int32
-                // range fail to parse and come back as null rather than as a long. The null test
-                // on the nullable int is never true because RetrieveIntSetting never returns null.
-                int? value = await RetrieveIntSetting(AttachmentMaxSizeKey);
+                // The null test on the nullable long is never true because RetrieveLongSetting
+                // never returns null.
+                long? value = await RetrieveLongSetting(AttachmentMaxSizeKey);
                 if (value == null || value <= 0)
                     return null;
 
@@ -854,9 +853,7 @@ namespace DorteTia.AppConfiguration.DataRepository
         /// </summary>
         public async Task<long> GetLastInitTempRowId()
         {
-            // The row is read with RetrieveIntSetting, so a value saved by SaveLastInitTempRowId
-            // above the Int32 range cannot be read back and throws.
-            return await RetrieveIntSetting(LastInitTempRowIdKey);
+            return await RetrieveLongSetting(LastInitTempRowIdKey);
         }
 
         /// <summary>
@@ -1135,8 +1132,6 @@ namespace DorteTia.AppConfiguration.DataRepository
             if (!isOk)
                 return false;
 
-            // SaveSqliteFilePath calls ToString on the path, so a null SqliteFilePath throws a
-            // NullReferenceException here, after every earlier setting has been saved.
             isOk = await SaveSqliteFilePath(config.SqliteFilePath);
             if (!isOk)
                 return false;
@@ -1428,9 +1423,7 @@ namespace DorteTia.AppConfiguration.DataRepository
         /// <returns>True if the operation succeeded</returns>
         public async Task<Boolean> SaveSqliteFilePath(String sqLiteFilePath)
         {
-            // ToString on the string parameter throws when it is null, unlike the other string
-            // savers, which store null as the value.
-            return await SaveSetting(SqliteFilePathKey, sqLiteFilePath.ToString());
+            return await SaveSetting(SqliteFilePathKey, sqLiteFilePath);
         }
 
 

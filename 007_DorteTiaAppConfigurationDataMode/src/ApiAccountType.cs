@@ -1,8 +1,8 @@
 namespace DorteTia.AppConfiguration.DataModel
 {
 	/// <summary>
-	/// Byte-backed with values from 100 up and a gap at 102; a stored byte outside these values
-	/// still casts without error.
+	/// Byte-backed with values from 100 up; a stored byte outside these values still casts
+	/// without error.
 	/// </summary>
 	public enum ApiAccountType : byte
 	{
@@ -15,6 +15,11 @@ namespace DorteTia.AppConfiguration.DataModel
 		/// les accounts des services mef
 		/// </summary>
 		SuperMef = 101,
+
+		/// <summary>
+		/// les accounts de l'uploader
+		/// </summary>
+		Uploader = 102,
 
 		/// <summary>
 		/// les accounts remote des services mef

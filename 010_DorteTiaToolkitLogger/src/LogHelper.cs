@@ -108,7 +108,7 @@ namespace DorteTia.Toolkit.Logger
         /// </summary>
         /// <param name="msg">Message à logger</param>
         /// <param name="level">Niveau de log</param>
-        public static void Log(string msg, Level level, string logKey = "")
+        public static void Log(string msg, Level level = Level.Message, string logKey = "")
         {
             // All writes share the static lock, so lines from different threads are appended whole
             // and in turn within this process.
