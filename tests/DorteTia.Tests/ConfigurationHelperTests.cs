@@ -54,24 +54,16 @@ namespace DorteTia.Tests
         {
             var folder = Path.Combine(TestFolders.Welnetix, "DorteTiaDesktop");
             var id = Guid.NewGuid().ToString("N");
-            var threeParts = Path.Combine(folder, "DorteTia.Config.db");
-            var created = new[] { $"DorteTia.Config.{id}.db", $"DorteTia.Config.{id}.extra.db", $"DorteTia.Config.{id}.txt" }
-                .Select(n => Path.Combine(folder, n)).ToList();
+            var files = new[] { "DorteTia.Config.db", $"DorteTia.Config.{id}.db", $"DorteTia.Config.{id}.extra.db", $"DorteTia.Config.{id}.txt" }
+                .Select(name => Path.Combine(folder, name)).ToArray();
+            using var restored = new RestoredOnDispose(files);
             Directory.CreateDirectory(folder);
-            if (!File.Exists(threeParts)) created.Add(threeParts);
-            try
-            {
-                created.ForEach(f => File.WriteAllText(f, ""));
+            foreach (var file in files) File.WriteAllText(file, "");
 
-                var list = DorteTiaConfigurationHelper.GetDorteTiaDbConfigFilePathList().ToList();
+            var list = DorteTiaConfigurationHelper.GetDorteTiaDbConfigFilePathList().ToList();
 
-                Assert.Contains(threeParts, list);
-                Assert.Equal(new[] { created[0] }, list.Where(f => f.Contains(id)));
-            }
-            finally
-            {
-                created.ForEach(File.Delete);
-            }
+            Assert.Contains(files[0], list);
+            Assert.Equal(new[] { files[1] }, list.Where(f => f.Contains(id)));
         }
     }
 }

@@ -10,6 +10,7 @@ namespace DorteTia.Tests
     {
         private const string LogName = "DorteTia.Tests.LauncherServiceConfiguration";
         private readonly string _folder = TestFolders.NewTempFolder();
+        private readonly RestoredOnDispose _log = new RestoredOnDispose(TestFolders.LogFile(LogName));
         private string ConfigFile => Path.Combine(_folder, "LauncherServiceConfiguration.json");
 
         public LauncherServiceConfigurationTests()
@@ -21,7 +22,7 @@ namespace DorteTia.Tests
         public void Dispose()
         {
             TestFolders.Delete(_folder);
-            TestFolders.Delete(TestFolders.LogFile(LogName));
+            _log.Dispose();
         }
 
         [Fact]

@@ -14,61 +14,43 @@ namespace DorteTia.Tests
         public void RegisteredLogGetsOneLevelDateMessageLinePerCall()
         {
             var name = NewLogName();
-            try
-            {
-                LogHelper.RegisterLog("tests", name);
-                LogHelper.Log("first", LogHelper.Level.Warning, "tests");
-                LogHelper.Log("second", logKey: "tests");
-                LogHelper.LogError(new Exception("outer", new InvalidOperationException("inner")), "tests", false);
+            using var restored = new RestoredOnDispose(TestFolders.LogFile(name));
 
-                var lines = File.ReadAllLines(TestFolders.LogFile(name));
-                Assert.Equal(4, lines.Length);
-                Assert.Matches(@"^\[Warning\]\t.+ : first$", lines[0]);
-                Assert.Matches(@"^\[Message\]\t.+ : second$", lines[1]);
-                Assert.Matches(@"^\[Critical\]\t.+ : outer$", lines[2]);
-                Assert.Equal("inner", lines[3]);
-            }
-            finally
-            {
-                TestFolders.Delete(TestFolders.LogFile(name));
-            }
+            LogHelper.RegisterLog("tests", name);
+            LogHelper.Log("first", LogHelper.Level.Warning, "tests");
+            LogHelper.Log("second", logKey: "tests");
+            LogHelper.LogError(new Exception("outer", new InvalidOperationException("inner")), "tests", false);
+
+            var lines = File.ReadAllLines(TestFolders.LogFile(name));
+            Assert.Equal(4, lines.Length);
+            Assert.Matches(@"^\[Warning\]\t.+ : first$", lines[0]);
+            Assert.Matches(@"^\[Message\]\t.+ : second$", lines[1]);
+            Assert.Matches(@"^\[Critical\]\t.+ : outer$", lines[2]);
+            Assert.Equal("inner", lines[3]);
         }
 
         [Fact]
         public void UnregisteredKeyWritesToTheUnknownLog()
         {
-            var unknown = TestFolders.LogFile("Unknown");
-            var before = File.Exists(unknown) ? File.ReadAllText(unknown) : null;
-            try
-            {
-                LogHelper.Log("nobody registered me", LogHelper.Level.Message, "never-registered");
+            using var restored = new RestoredOnDispose(TestFolders.LogFile("Unknown"));
 
-                Assert.EndsWith(" : nobody registered me" + Environment.NewLine, File.ReadAllText(unknown));
-            }
-            finally
-            {
-                if (before == null) File.Delete(unknown);
-                else File.WriteAllText(unknown, before);
-            }
+            LogHelper.Log("nobody registered me", LogHelper.Level.Message, "never-registered");
+
+            Assert.EndsWith(" : nobody registered me" + Environment.NewLine, File.ReadAllText(TestFolders.LogFile("Unknown")));
         }
 
         [Fact]
         public void ReRegisteringWithAnEmptyNameKeepsThePathAndANullKeyIsIgnored()
         {
             var name = NewLogName();
-            try
-            {
-                LogHelper.RegisterLog("kept", name);
-                LogHelper.RegisterLog("kept", string.Empty);
-                LogHelper.RegisterLog(null, name);
-                LogHelper.Log("still here", LogHelper.Level.Message, "kept");
+            using var restored = new RestoredOnDispose(TestFolders.LogFile(name));
 
-                Assert.Contains(" : still here", File.ReadAllText(TestFolders.LogFile(name)));
-            }
-            finally
-            {
-                TestFolders.Delete(TestFolders.LogFile(name));
-            }
+            LogHelper.RegisterLog("kept", name);
+            LogHelper.RegisterLog("kept", string.Empty);
+            LogHelper.RegisterLog(null, name);
+            LogHelper.Log("still here", LogHelper.Level.Message, "kept");
+
+            Assert.Contains(" : still here", File.ReadAllText(TestFolders.LogFile(name)));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using DorteTia.AppConfiguration.Services;
 using Xunit;
@@ -36,6 +37,41 @@ namespace DorteTia.Tests
         {
             if (Directory.Exists(path)) Directory.Delete(path, true);
             else if (File.Exists(path)) File.Delete(path);
+        }
+    }
+
+    /// <summary>
+    /// Puts back on Dispose what a test writes where the code has fixed paths: each kept file's
+    /// content before, or its absence, and the folders that were missing above it.
+    /// </summary>
+    internal sealed class RestoredOnDispose : IDisposable
+    {
+        private readonly List<(string Path, byte[] Content)> _files = new List<(string, byte[])>();
+        private readonly List<string> _missingFolders = new List<string>();
+
+        public RestoredOnDispose(params string[] files)
+        {
+            foreach (var file in files) Keep(file);
+        }
+
+        public string Keep(string file)
+        {
+            _files.Add((file, File.Exists(file) ? File.ReadAllBytes(file) : null));
+            string missing = null;
+            for (var folder = Path.GetDirectoryName(file); !Directory.Exists(folder); folder = Path.GetDirectoryName(folder))
+                missing = folder;
+            if (missing != null) _missingFolders.Add(missing);
+            return file;
+        }
+
+        public void Dispose()
+        {
+            foreach (var (path, content) in _files)
+            {
+                if (content != null) File.WriteAllBytes(path, content);
+                else if (File.Exists(path)) File.Delete(path);
+            }
+            _missingFolders.ForEach(TestFolders.Delete);
         }
     }
 }
