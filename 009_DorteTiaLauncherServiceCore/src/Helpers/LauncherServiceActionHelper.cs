@@ -50,7 +50,7 @@ namespace DorteTia.LauncherService.Core.Helpers
             if (currentVersion == null)
                 currentVersion = Assembly.GetEntryAssembly().GetName().Version.ToString();
             var programDataFolderPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData);
-            var targetFolder = Path.Combine(programDataFolderPath, @"Calimaps\Versions", currentVersion);
+            var targetFolder = Path.Combine(programDataFolderPath, "Welnetix", "Versions", currentVersion);
             return targetFolder;
         }
 
