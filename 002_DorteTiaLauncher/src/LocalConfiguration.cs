@@ -89,7 +89,7 @@ namespace DorteTiaLauncher
             // caller's existence check rejects it.
             if (!Directory.Exists(versionsFolder))
             {
-                LogHelper.Log(versionsFolder + " folder does not exist", LogHelper.Level.Error, "");
+                LogHelper.Log(versionsFolder + " folder does not exist", LogHelper.Level.Critical, "");
             }
             string actualAssemblyVersion = GetActualAssemblyVersionToString();
             if (!String.IsNullOrEmpty(actualAssemblyVersion))

@@ -61,7 +61,7 @@ namespace DorteTiaLauncher
                 }
                 else
                 {
-                    LogHelper.Log("Impossible de lancer DrSanté. Le chemin '" + applicationPath + "' est introuvable.", LogHelper.Level.Error, "");
+                    LogHelper.Log("Impossible de lancer DrSanté. Le chemin '" + applicationPath + "' est introuvable.", LogHelper.Level.Critical, "");
                     MessageBox.Show("Impossible de lancer DrSanté. Le chemin '" + applicationPath + "' est introuvable.");
                 }
             }

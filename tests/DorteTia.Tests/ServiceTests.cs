@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DorteTia.AppConfiguration.Services;
 using Xunit;
 
@@ -30,14 +31,9 @@ namespace DorteTia.Tests
 
         private string State(string service) => File.ReadAllText(Path.Combine(_controlDir, service));
 
-        /// <summary>
-        /// Starts a program built beside the tests: tests/DorteTia.Tests/bin/CONFIGURATION/net10.0.
-        /// </summary>
         private Process Start(string folder, string assembly)
         {
-            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            var root = output.Parent.Parent.Parent.Parent.Parent.FullName;
-            var info = new ProcessStartInfo("dotnet", Path.Combine(root, folder, "bin", output.Parent.Name, output.Name, assembly + ".dll"));
+            var info = new ProcessStartInfo("dotnet", TestFolders.BuiltFile(folder, "net10.0", assembly + ".dll"));
             info.Environment["SERVICE_CONTROL_DIR"] = _controlDir;
             var process = Process.Start(info);
             _started.Add(process);
@@ -84,7 +80,7 @@ namespace DorteTia.Tests
         }
 
         [Fact]
-        public void LauncherServiceStartsTheWatcherAndLaunchesTheListedAppsThatDoNotRun()
+        public async Task LauncherServiceStartsTheWatcherAndLaunchesTheListedAppsThatDoNotRun()
         {
             var version = "launcher-" + Guid.NewGuid().ToString("N");
             var db = _restored.Keep(Path.Combine(TestFolders.Welnetix, "DorteTiaDesktop", "DorteTia.Config.db"));
@@ -95,7 +91,7 @@ namespace DorteTia.Tests
             File.Delete(db);
             Assert.True(new TechnicalService().Migrate(db, out _).IsSuccess);
             using (var settings = new SettingService(db))
-                Assert.True(settings.SaveCurrentVersion(version).Result.Result);
+                Assert.True((await settings.SaveCurrentVersion(version)).Result);
             var running = apps.Write();
             var notRunning = apps.Write();
             apps.List(running, notRunning);

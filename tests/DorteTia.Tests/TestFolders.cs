@@ -20,6 +20,17 @@ namespace DorteTia.Tests
         public static string LogFile(string name)
             => Path.Combine(Welnetix, "Logs", $"{name}-{DateTime.Now:yyyyMMdd}.log");
 
+        /// <summary>
+        /// A file that the solution's build put in a project's output, beside the tests':
+        /// tests/DorteTia.Tests/bin/CONFIGURATION/net10.0.
+        /// </summary>
+        public static string BuiltFile(string projectFolder, string framework, string file)
+        {
+            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var root = output.Parent.Parent.Parent.Parent.Parent.FullName;
+            return Path.Combine(root, projectFolder, "bin", output.Parent.Name, framework, file);
+        }
+
         public static string NewTempFolder()
             => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "DorteTia.Tests", Guid.NewGuid().ToString())).FullName;
 
