@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace DorteTia.ClientSetup.Core
+{
+    /// <summary>
+    /// Vue d'un écran du setup.
+    /// </summary>
+    public class ModuleBase : UserControl
+    {
+    }
+}
