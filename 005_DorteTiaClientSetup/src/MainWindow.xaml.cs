@@ -40,16 +40,25 @@ namespace DorteTia.ClientSetup
 
         private async void InitAsync()
         {
-            await DorteTiaApiManager.Instance.RegisterApi(DorteTiaApiType.Synchro, "https://setup-api.example/22.10/");
-            _isApiRegistered = true;
+            try
+            {
+                await DorteTiaApiManager.Instance.RegisterApi(DorteTiaApiType.Synchro, "https://setup-api.example/22.10/");
+                _isApiRegistered = true;
+            }
+            catch (Exception e)
+            {
+                // Without the API no licence key can be checked: the setup ends with the error code 100.
+                Logger.LogError(e, "Impossible d'enregistrer l'API du setup.");
+                Application.Current.Shutdown(100);
+            }
         }
 
         private async void OnStartAnimationCompleted(object sender, EventArgs e)
         {
             Logger.Log("Lancement du Setup", Logger.Level.Message);
 
-            // Polls every 250 ms until registration finishes; if RegisterApi throws, the flag is
-            // never set and this loop never ends.
+            // Polls every 250 ms until registration finishes; if RegisterApi throws, InitAsync ends
+            // the setup.
             while(!_isApiRegistered)
                 await Task.Delay(250);
             

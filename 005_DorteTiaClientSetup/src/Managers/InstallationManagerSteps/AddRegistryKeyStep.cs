@@ -29,7 +29,8 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
                 {
                     await Task.Run(() =>
                     {
-                        Registry.LocalMachine.CreateSubKey(KeyPath).SetValue(ValueName, Value, RegistryValueKind.DWord);
+                        using var key = Registry.LocalMachine.CreateSubKey(KeyPath);
+                        key.SetValue(ValueName, Value, RegistryValueKind.DWord);
                     });
 
                     Progress += progressionStep;

@@ -32,7 +32,7 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
 
                 foreach (string command in _commands)
                 {
-                    Process process = new Process();
+                    using Process process = new Process();
                     process.StartInfo.FileName = "cmd.exe";
                     process.StartInfo.Arguments = "/C " + command;
                     process.StartInfo.StandardErrorEncoding = Encoding.GetEncoding(850);
@@ -46,14 +46,17 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
                         process.StartInfo.WorkingDirectory = _workingTempDirectory;
                     }
 
+                    Task<string> errTask = null, stdTask = null;
                     await Task.Run(() =>
                     {
                         process.Start();
+                        errTask = process.StandardError.ReadToEndAsync();
+                        stdTask = process.StandardOutput.ReadToEndAsync();
                         process.WaitForExit(60000);
                     });
 
-                    var err = process.StandardError.ReadToEnd();
-                    var std = process.StandardOutput.ReadToEnd();
+                    var err = await errTask;
+                    var std = await stdTask;
 
                     //Toutes les commandes ne retournent pas de logs en erreur en cas d'erreur mais le code de retour est différent de 0.
                     if (process.ExitCode != 0 && string.IsNullOrWhiteSpace(err))

@@ -53,13 +53,14 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
 
                         if (grants == null)
                         {
+                            Progress += progressionStep;
                             continue;
                         }
 
                         //On applique la liste des droits
                         foreach (var grant in grants)
                         {
-                            var process = new Process
+                            using var process = new Process
                             {
                                 StartInfo =
                                 {
@@ -74,14 +75,17 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
                                 }
                             };
 
+                            Task<string> errorTask = null, outputTask = null;
                             await Task.Run(() =>
                             {
                                 process.Start();
+                                errorTask = process.StandardError.ReadToEndAsync();
+                                outputTask = process.StandardOutput.ReadToEndAsync();
                                 process.WaitForExit();
                             });
 
-                            var error = process.StandardError.ReadToEnd();
-                            var output = process.StandardOutput.ReadToEnd();
+                            var error = await errorTask;
+                            var output = await outputTask;
 
                             // Si la commande retourne une erreur nous prenons le message de sortie pour l'afficher à l'utilisateur.
                             if (process.ExitCode != 0 && string.IsNullOrWhiteSpace(error))

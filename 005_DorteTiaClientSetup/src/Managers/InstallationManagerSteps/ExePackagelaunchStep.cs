@@ -56,7 +56,7 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
                 //chemin complet du fichier
                 pathFile = Path.Combine(_workingTempDirectory, (string)_packageName.Ref);
 
-                var process = new Process
+                using var process = new Process
                 {
                     StartInfo =
                     {
@@ -68,14 +68,16 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
                     }
                 };
 
+                Task<string> errorTask = null;
                 await Task.Run(() =>
                 {
                     process.Start();
+                    errorTask = process.StandardError.ReadToEndAsync();
                     process.WaitForExit();
                 });
 
                 // Récupération de l'erreur principale.
-                error = process.StandardError.ReadToEnd();
+                error = await errorTask;
 
                 if (process.ExitCode != 0 && string.IsNullOrWhiteSpace(error))
                 {

@@ -106,7 +106,7 @@ namespace DorteTia.ClientSetup.Managers.InstallationManagerSteps
 
         private async Task DownloadFile(Package package)
         {
-            var webClient = new WebClient();
+            using var webClient = new WebClient();
 
             webClient.DownloadProgressChanged += (_, e) =>
             {

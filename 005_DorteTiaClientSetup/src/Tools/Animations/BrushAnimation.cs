@@ -53,8 +53,8 @@ namespace DorteTia.ClientSetup.Tools.Animations
             if (animationClock.CurrentProgress.Value == 1)
                 return defaultDestinationValue;
 
-            // Blends by drawing the destination over the origin with opacity equal to progress;
-            // e.g. at 0.25 the destination shows at 25% over the origin.
+            // Blends by drawing the destination over the origin with opacity equal to the eased
+            // progress; e.g. at 0.25 without easing the destination shows at 25% over the origin.
             return new VisualBrush(new Border
             {
                 Width = 1,
@@ -63,7 +63,7 @@ namespace DorteTia.ClientSetup.Tools.Animations
                 Child = new Border
                 {
                     Background = defaultDestinationValue,
-                    Opacity = animationClock.CurrentProgress.Value
+                    Opacity = EasingFunction?.Ease(animationClock.CurrentProgress.Value) ?? animationClock.CurrentProgress.Value
                 }
             });
 
