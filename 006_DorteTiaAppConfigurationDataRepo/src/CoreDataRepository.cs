@@ -14,7 +14,7 @@ namespace DorteTia.AppConfiguration.DataRepository
         private const string _dbKey = "<database-key>";
         private static string _overridedDbPath;
         private string _tempOverridedDbPath;
-        private bool _closeConnectionOnDispose;
+        private bool _closeConnectionOnDispose = true;
 
         internal DbSet<ApiAccountEntity> ApiAccounts { get; set; }
         internal DbSet<SettingEntity> Settings { get; set; }
@@ -124,8 +124,8 @@ namespace DorteTia.AppConfiguration.DataRepository
         }
 
         /// <summary>
-        /// The connection is created outside EF, so it is closed here only when requested;
-        /// otherwise it stays open after disposal.
+        /// The connection is created outside EF, so it is closed here, unless
+        /// SetCloseConnectionOnDispose(false) asked to keep it open after disposal.
         /// </summary>
         public override void Dispose()
         {

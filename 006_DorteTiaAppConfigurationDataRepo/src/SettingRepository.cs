@@ -206,8 +206,8 @@ namespace DorteTia.AppConfiguration.DataRepository
             if (isCloudActive)
             {
                 //In cloud mode, return next level url or null if it doesn't exist
-                string apiUrl = await RetrieveStringSetting(NextLevelApiUrlKey);
-                // A blank next level url in cloud mode gives null instead of an empty string. The
+                string apiUrl = await DoesKeyExist(NextLevelApiUrlKey) ? await RetrieveStringSetting(NextLevelApiUrlKey) : null;
+                // A missing or blank next level url in cloud mode gives null. The
                 // local url is returned as stored and throws when its row is missing.
                 if (string.IsNullOrWhiteSpace(apiUrl))
                     return null;
@@ -280,7 +280,7 @@ namespace DorteTia.AppConfiguration.DataRepository
             }
 
             //In local mode, return next level url or null if it doesn't exist
-            string apiUrl = await RetrieveStringSetting(NextLevelApiUrlKey);
+            string apiUrl = await DoesKeyExist(NextLevelApiUrlKey) ? await RetrieveStringSetting(NextLevelApiUrlKey) : null;
             if (string.IsNullOrWhiteSpace(apiUrl))
                 return null;
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using DorteTia.AppConfiguration.DataModel;
 using DorteTia.AppConfiguration.DataRepository;
@@ -39,6 +40,18 @@ namespace DorteTia.Tests
 
             Assert.True(await WithRepository(r => r.DeleteAllApiAccounts()));
             Assert.Empty(await WithRepository(r => r.RetrieveAllAccounts()));
+        }
+
+        [Fact]
+        public async Task ARepositoryLeavesNoHandleOnTheDatabaseOnceDisposed()
+        {
+            using (var repository = new ApiAccountRepository())
+            {
+                repository.OverrideTempDbPath(_db);
+                Assert.Empty(await repository.RetrieveAllAccounts());
+            }
+
+            Assert.DoesNotContain(_db, Directory.GetFiles("/proc/self/fd").Select(fd => new FileInfo(fd).LinkTarget));
         }
 
         [Fact]
