@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Threading;
 
 namespace DorteTia.Toolkit.Logger
@@ -12,7 +12,7 @@ namespace DorteTia.Toolkit.Logger
         /// <summary>
         /// File d'entrées de console à afficher
         /// </summary>
-        private static Queue<ConsoleInput> _entries = new Queue<ConsoleInput>();
+        private static ConcurrentQueue<ConsoleInput> _entries = new ConcurrentQueue<ConsoleInput>();
 
         /// <summary>
         /// Timer permettant la planification de l'affichage en console
@@ -80,9 +80,8 @@ namespace DorteTia.Toolkit.Logger
             // Disarms the timer before draining so it does not fire again while the queue empties;
             // a later Write arms it again.
             _timer.Change(-1, -1);
-            while (_entries.Count > 0)
+            while (_entries.TryDequeue(out var input))
             {
-                var input = _entries.Dequeue();
                 var msgToWrite = "";
                 // Write always enqueues a non-null entry, so this only ends the drain early if a
                 // null ever gets into the queue.

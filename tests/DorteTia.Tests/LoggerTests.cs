@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using DorteTia.Toolkit.Logger;
 using Xunit;
 
@@ -70,6 +72,31 @@ namespace DorteTia.Tests
 
                 var expected = string.Join(Environment.NewLine, "INFOS : one", "WARNING : two", "ERROR : three", "");
                 Assert.Equal(expected, output.ToString());
+            }
+            finally
+            {
+                Console.SetOut(original);
+            }
+        }
+
+        [Fact]
+        public void ConsoleLinesWrittenFromSeveralThreadsAllPrintOnce()
+        {
+            var original = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Parallel.For(0, 4, thread =>
+                {
+                    for (var i = 0; i < 5000; i++) ConsoleHelper.Write($"{thread}-{i}");
+                });
+
+                Thread.Sleep(2000);
+
+                var lines = output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(20000, lines.Length);
+                Assert.Equal(20000, lines.Distinct().Count());
             }
             finally
             {
