@@ -32,7 +32,7 @@ namespace DorteTia.ServiceWatcher
         {
             try
             {
-                var controller = new ServiceController(serviceName);
+                using var controller = new ServiceController(serviceName);
                 // Only Stopped triggers a restart. Pending states are left alone, and Start is not
                 // awaited.
                 if (controller.Status == ServiceControllerStatus.Stopped)

@@ -4,7 +4,7 @@ using System.IO;
 
 namespace System.ServiceProcess
 {
-    public class ServiceController
+    public class ServiceController : IDisposable
     {
         private readonly string _serviceName;
         private readonly string _stateFile;
@@ -21,6 +21,10 @@ namespace System.ServiceProcess
         {
             ReadState();
             File.WriteAllText(_stateFile, nameof(ServiceControllerStatus.Running));
+        }
+
+        public void Dispose()
+        {
         }
 
         private string ReadState()
