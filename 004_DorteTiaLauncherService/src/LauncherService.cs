@@ -50,7 +50,7 @@ namespace DorteTia.LauncherService
     {
       try
       {
-        ServiceController controller = new ServiceController(@"DorteTia.WatcherService");
+        using ServiceController controller = new ServiceController(@"DorteTia.WatcherService");
 
         // Only Stopped triggers a restart. Pending states are left alone until a later 20-second
         // tick.
