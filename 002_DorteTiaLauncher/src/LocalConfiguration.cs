@@ -117,7 +117,7 @@ namespace DorteTiaLauncher
         {
             try
             {
-                SettingService settingService = new SettingService(null);
+                using SettingService settingService = new SettingService(null);
                 // The call is blocked on synchronously, so the task runs on the default scheduler
                 // rather than the caller's context, letting its continuations finish instead of
                 // waiting on the blocked thread.
