@@ -72,21 +72,9 @@ namespace DorteTia.Tests
 
                 var expected = string.Join(Environment.NewLine, "INFOS : one", "WARNING : two", "ERROR : three", "");
                 Assert.Equal(expected, output.ToString());
-            }
-            finally
-            {
-                Console.SetOut(original);
-            }
-        }
 
-        [Fact]
-        public void ConsoleLinesWrittenFromSeveralThreadsAllPrintOnce()
-        {
-            var original = Console.Out;
-            var output = new StringWriter();
-            Console.SetOut(output);
-            try
-            {
+                // Writes from several threads at once all print, once each.
+                output.GetStringBuilder().Clear();
                 Parallel.For(0, 4, thread =>
                 {
                     for (var i = 0; i < 5000; i++) ConsoleHelper.Write($"{thread}-{i}");
