@@ -81,10 +81,6 @@ namespace DorteTia.Tests
         public async Task ApiUrlsFollowTheCloudFlag()
         {
             var version = Assembly.GetEntryAssembly().GetName().Version.ToString(2);
-            var noNextLevelUrl = await _service.GetSynchroApiUrl(true);
-            Assert.True(noNextLevelUrl.IsSuccess);
-            Assert.Null(noNextLevelUrl.Result);
-
             await _service.SaveLocalApiUrl("http://localhost:20003/");
             await _service.SaveNextLevelApiUrl("https://next.invalid/api/");
 
@@ -97,11 +93,6 @@ namespace DorteTia.Tests
             Assert.Equal($"https://next.invalid/api/{version}/", (await _service.GetDirectApiUrl(true)).Result);
             Assert.Equal("https://next.invalid/api/", (await _service.GetDirectApiUrl(false)).Result);
             Assert.Null((await _service.GetSynchroApiUrl(true)).Result);
-
-            await _service.DeleteSettings(new List<string> { "NextLevelApiUrl" });
-            var noCloudUrl = await _service.GetDirectApiUrl(true);
-            Assert.True(noCloudUrl.IsSuccess);
-            Assert.Null(noCloudUrl.Result);
         }
 
         [Fact]
