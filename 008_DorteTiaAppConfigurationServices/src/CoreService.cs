@@ -19,7 +19,6 @@ namespace DorteTia.AppConfiguration.Services
         protected SettingRepository GetNewSettingRepository()
         {
             var repository = new SettingRepository();
-            repository.SetCloseConnectionOnDispose(true);
             repository.OverrideTempDbPath(_tempOverridedDbPath);
             return repository;
         }

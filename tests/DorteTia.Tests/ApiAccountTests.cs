@@ -18,7 +18,6 @@ namespace DorteTia.Tests
         private async Task<T> WithRepository<T>(Func<ApiAccountRepository, Task<T>> action)
         {
             using var repository = new ApiAccountRepository();
-            repository.SetCloseConnectionOnDispose(true);
             repository.OverrideTempDbPath(_db);
             return await action(repository);
         }
